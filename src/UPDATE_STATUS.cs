@@ -1,0 +1,8 @@
+namespace LIVE204
+{
+    public enum UPDATE_STATUS
+    {
+        UPDATE_NO_BEGIN,
+        UPDATE_SUCCESS
+    }
+}
