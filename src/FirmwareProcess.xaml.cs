@@ -489,8 +489,9 @@ namespace LIVE204
 
         /// <summary>
         /// Picks the segment count of the current application's firmware slot: Mantix 0, or 2 for
-        /// devid1763; RPM 3, RIO100 4, RVA200 5, RVC1000 6. dataLen stays 0 when the slot is not
-        /// loaded, the application is unknown or the client is disconnected.
+        /// devid1763; RPM 3, RIO100 4, RVA200 5, RVC1000 6, and sends it to the device with
+        /// sendCMD_MCU_EnterReady. dataLen stays 0 when the slot is not loaded or the application
+        /// is unknown; nothing is sent while the client is disconnected.
         /// </summary>
         public void sendLoop_MCU_EnterReady()
         {
@@ -543,6 +544,7 @@ namespace LIVE204
                         }
                         break;
                 }
+                CMDSender.sendCMD_MCU_EnterReady(App_ID, Device_ID, dataLen);
             }
         }
 
@@ -762,6 +764,8 @@ namespace LIVE204
 
         public void Start()//为了外部调用本窗口时重新调整，重新绘制窗体
         {
+            // Closing disposed the ready-loop timer, so the window shown again gets a new one.
+            initialTimer();
             lab0.Text = XCoreData.coreData.m_fileWareVer[0];
             lab1.Text = XCoreData.coreData.m_fileWareVer[1];
             lab2.Text = XCoreData.coreData.m_fileWareVer[2];
