@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace LIVE204
+{
+    public partial class App : Application
+    {
+    }
+}
