@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace CommLibrary
@@ -55,7 +56,7 @@ namespace CommLibrary
                 return;
             }
             byte[] segment = new byte[FinalConst.SEGMENT_SIZE];
-            System.Array.Copy(data.m_fileWare[firmwareSlot], index * FinalConst.SEGMENT_SIZE, segment, 0, FinalConst.SEGMENT_SIZE);
+            Array.Copy(data.m_fileWare[firmwareSlot], index * FinalConst.SEGMENT_SIZE, segment, 0, FinalConst.SEGMENT_SIZE);
             send(0xF0, data.APP_ID, data.Device_ID, index, segment);
         }
 

@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace CommLibrary
 {
     /// <summary>
@@ -16,7 +18,7 @@ namespace CommLibrary
 
         // the seven firmware slots, in slot order
         public static readonly string[] STRFirmares = { "MCU", "DSP", "MCUII", "RPM200", "RIO100", "RVA200", "RVC1000" };
-        public static readonly string[] FIRMWARE_Files = { "MCU.bin", "DSP.bin", "MCUII.bin", "RPM200.bin", "RIO100.bin", "RVA200.bin", "RVC1000.bin" };
+        public static readonly string[] FIRMWARE_Files = STRFirmares.Select(name => name + ".bin").ToArray();
 
         // the versions to choose from, also the folders lib\V2\ and lib\V3\
         public static readonly string[] VersionsDisplayNames = { "V2", "V3" };
