@@ -118,15 +118,15 @@ namespace LIVE204
                 for (int i = 0; i < time; i++)
                 {
                     Thread.Sleep(1000);
-
+                    int second = i;
                     this.Dispatcher.InvokeAsync(() =>
                     {
                         string str = "";
-                        for (int j = 0; j < i % 3; j++)
+                        for (int j = 0; j < second % 3; j++)
                         {
                             str += ".";
                         }
-                        lbprecent.Text = "The Device is Rebooting.Please wait " + (time - i) + " seconds";
+                        lbprecent.Text = "The Device is Rebooting.Please wait " + (time - second) + " seconds";
                     });
                 }
 
@@ -216,7 +216,7 @@ namespace LIVE204
             set { _mainWindow = value; }
         }
 
-        private void WindowMsg_recevierWndProc(object sender, MessageEventArgs e)
+        private async void WindowMsg_recevierWndProc(object sender, MessageEventArgs e)
         {
             if (e.Message == XCoreData.WM_USER + 2) // Device backupdata command
             {
@@ -337,31 +337,30 @@ namespace LIVE204
                             case FinalConst.APPID_RPM:
                                 lbprecent.Text = "RPM firmware updating successfully....";
                                 addLog("RPM firmware updating successfully....");
-                                // Sleep blocks this handler's thread for DELAYS (3000 ms) before
-                                // the controls come back. Log lines queued through addLog only
-                                // appear after it returns.
-                                Thread.Sleep(DELAYS);
+                                // The controls come back DELAYS (3000 ms) later; the window
+                                // keeps running meanwhile.
+                                await Task.Delay(DELAYS);
                                 updateBtn.IsEnabled = true;
                                 verCombobox.IsEnabled = true;
                                 break;
                             case FinalConst.APPID_RVA200:
                                 lbprecent.Text = "RVA firmware updating successfully....";
                                 addLog("RVA200 firmware updating successfully....");
-                                Thread.Sleep(DELAYS);
+                                await Task.Delay(DELAYS);
                                 updateBtn.IsEnabled = true;
                                 verCombobox.IsEnabled = true;
                                 break;
                             case FinalConst.APPID_RVC1000:
                                 lbprecent.Text = "RVC200 firmware updating successfully....";
                                 addLog("RVC1000 firmware updating successfully....");
-                                Thread.Sleep(DELAYS);
+                                await Task.Delay(DELAYS);
                                 updateBtn.IsEnabled = true;
                                 verCombobox.IsEnabled = true;
                                 break;
                             case FinalConst.APPID_RIO100:
                                 lbprecent.Text = "RIO100 firmware updating successfully....";
                                 addLog("RIO100 firmware updating successfully....");
-                                Thread.Sleep(DELAYS);
+                                await Task.Delay(DELAYS);
                                 updateBtn.IsEnabled = true;
                                 verCombobox.IsEnabled = true;
                                 break;
@@ -376,7 +375,7 @@ namespace LIVE204
                         // Mantix update this is where they come back. The update flags are cleared
                         // through resetUpdateFalg.
                         XCoreData.coreData.resetUpdateFalg();
-                        Thread.Sleep(DELAYS);
+                        await Task.Delay(DELAYS);
                         updateBtn.IsEnabled = true;
                         verCombobox.IsEnabled = true;
                         break;
@@ -568,7 +567,8 @@ namespace LIVE204
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            clearTimer();
+            // Only stopped: the window is hidden, not closed, and starts the same timer again.
+            stopTimer();
             // Setting DialogResult is only allowed when the window was opened with ShowDialog;
             // otherwise WPF throws InvalidOperationException.
             DialogResult = true;
@@ -764,8 +764,6 @@ namespace LIVE204
 
         public void Start()//为了外部调用本窗口时重新调整，重新绘制窗体
         {
-            // Closing disposed the ready-loop timer, so the window shown again gets a new one.
-            initialTimer();
             lab0.Text = XCoreData.coreData.m_fileWareVer[0];
             lab1.Text = XCoreData.coreData.m_fileWareVer[1];
             lab2.Text = XCoreData.coreData.m_fileWareVer[2];
