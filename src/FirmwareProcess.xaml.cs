@@ -220,9 +220,7 @@ namespace LIVE204
         {
             if (e.Message == XCoreData.WM_USER + 2) // Device backupdata command
             {
-                COPYDATASTRUCT devInfo = new COPYDATASTRUCT();
-                Type t = (devInfo.GetType());
-                devInfo = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, t);
+                COPYDATASTRUCT devInfo = (COPYDATASTRUCT)Marshal.PtrToStructure(e.lParam, typeof(COPYDATASTRUCT));
 
                 // preWph selects the update step and preWpl carries its number. 0x300 and 0x303
                 // start an update with its segment total, 0x301 reports progress, 0x302 ends a
