@@ -474,7 +474,7 @@ namespace LIVE204
 
                 // APP_ID and Device_ID are forced to 1 before the program run, replacing any value
                 // left by an earlier step such as devid1763.
-                XCoreData.coreData.APP_ID = 1;
+                XCoreData.coreData.APP_ID = FinalConst.APPID_MANTIX;
                 XCoreData.coreData.Device_ID = 1;
 
                 //Start program here 
